@@ -253,6 +253,58 @@ namespace RevitFabricationExtension
     }
 
     /// <summary>
+    /// This class sets up item reports.
+    /// </summary>
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)] 
+    class ItemReportCmd : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            return SetupReportCmd.Execute(commandData, ref message, elements, Autodesk.Revit.FabricationReportType.ItemReportPrint);
+        }
+    }
+
+    /// <summary>
+    /// This class sets up ancillary reports.
+    /// </summary>
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)] 
+    class AncReportCmd : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            return SetupReportCmd.Execute(commandData, ref message, elements, Autodesk.Revit.FabricationReportType.AncillaryReportPrint);
+        }
+    }
+
+    /// <summary>
+    /// This class sets up linear nest reports.
+    /// </summary>
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)] 
+    class LNReportCmd : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            return SetupReportCmd.Execute(commandData, ref message, elements, Autodesk.Revit.FabricationReportType.LinearNestReportPrint);
+        }
+    }
+
+    /// <summary>
+    /// This class sets up worksheet reports.
+    /// </summary>
+    [Transaction(TransactionMode.Manual)]
+    [Regeneration(RegenerationOption.Manual)] 
+    class WorkshtCmd : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            return SetupReportCmd.Execute(commandData, ref message, elements, Autodesk.Revit.FabricationReportType.ItemWorksheetPrint);
+        }
+    }
+
+    /// <summary>
     /// This class does a fabrication printer setup.
     /// </summary>
     [Transaction(TransactionMode.Manual)]

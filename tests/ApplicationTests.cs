@@ -1,3 +1,4 @@
+using Autodesk.Revit.UI;
 using Xunit;
 
 namespace RevitFabricationExtension.Tests
@@ -17,6 +18,22 @@ namespace RevitFabricationExtension.Tests
         public void EveryRibbonImageIsEmbedded(string fileName)
         {
             Assert.NotNull(Revit.AddIn.GetManifestResourceStream("RevitFabricationExtension.Resources." + fileName));
+        }
+
+        [Theory]
+        [InlineData("RevitFabricationExtension.ImportJobCmd")]
+        [InlineData("RevitFabricationExtension.ExportJobCmd")]
+        [InlineData("RevitFabricationExtension.ReportCmd")]
+        [InlineData("RevitFabricationExtension.ItemReportCmd")]
+        [InlineData("RevitFabricationExtension.AncReportCmd")]
+        [InlineData("RevitFabricationExtension.LNReportCmd")]
+        [InlineData("RevitFabricationExtension.WorkshtCmd")]
+        [InlineData("RevitFabricationExtension.PrinterCmd")]
+        [InlineData("RevitFabricationExtension.DefPrinterCmd")]
+        [InlineData("RevitFabricationExtension.AboutBoxCmd")]
+        public void EveryRibbonButtonNamesACommandClass(string className)
+        {
+            Assert.IsAssignableFrom<IExternalCommand>(System.Activator.CreateInstance(Revit.AddIn.GetType(className, true)));
         }
     }
 }

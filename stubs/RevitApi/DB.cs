@@ -29,6 +29,10 @@ namespace Autodesk.Revit
 {
     public enum FabricationReportType
     {
+        ItemReportPrint,
+        AncillaryReportPrint,
+        LinearNestReportPrint,
+        ItemWorksheetPrint
     }
 }
 
@@ -121,6 +125,22 @@ namespace Autodesk.Revit.DB
             ISet<ElementId> saved = new HashSet<ElementId>(ids.Where(doc.FabricationPartIds.Contains));
             File.WriteAllLines(filename, new[] { JobFileHeader }.Concat(saved.Select(id => id.ToString())));
             return saved;
+        }
+
+        /// <summary>Adds a new fabrication part for each id line of a stand-in job file.</summary>
+        public static ISet<ElementId> LoadFromFabricationJob(Document doc, string filename)
+        {
+            if (!doc.HasFabricationConfiguration)
+                throw new ArgumentException("The document has no fabrication configuration.");
+            ISet<ElementId> added = new HashSet<ElementId>();
+            int nextId = doc.FabricationPartIds.Select(id => id.IntegerValue).DefaultIfEmpty(0).Max() + 1;
+            foreach (string line in File.ReadLines(filename).Where(text => text.Trim().Length > 0 && !text.StartsWith("#")))
+            {
+                ElementId id = new ElementId(nextId++);
+                doc.FabricationPartIds.Add(id);
+                added.Add(id);
+            }
+            return added;
         }
     }
 }
