@@ -25,9 +25,11 @@ namespace Autodesk.Revit.UI
 
     public abstract class ButtonData : RibbonItemData
     {
+        // Images are kept untyped, so that the ribbon types load where WPF is missing (Mono).
+        private object m_image, m_largeImage;
         protected ButtonData(string name, string text) : base(name, text) { }
-        public ImageSource Image { get; set; }
-        public ImageSource LargeImage { get; set; }
+        public ImageSource Image { get => (ImageSource)m_image; set => m_image = value; }
+        public ImageSource LargeImage { get => (ImageSource)m_largeImage; set => m_largeImage = value; }
     }
 
     public class PushButtonData : ButtonData
@@ -60,9 +62,10 @@ namespace Autodesk.Revit.UI
 
     public abstract class RibbonButton : RibbonItem
     {
+        private object m_image, m_largeImage;
         protected RibbonButton(ButtonData data) : base(data) { Image = data.Image; LargeImage = data.LargeImage; }
-        public ImageSource Image { get; set; }
-        public ImageSource LargeImage { get; set; }
+        public ImageSource Image { get => (ImageSource)m_image; set => m_image = value; }
+        public ImageSource LargeImage { get => (ImageSource)m_largeImage; set => m_largeImage = value; }
     }
 
     public class PushButton : RibbonButton
