@@ -118,10 +118,15 @@ namespace Autodesk.Revit.DB
         // The stand-in's own job file: this header, then one saved part id a line.
         internal const string JobFileHeader = "# Stand-in fabrication job file, not the real MAJ format: one part id a line";
 
-        public static ISet<ElementId> SaveAsFabricationJob(Document doc, ISet<ElementId> ids, string filename, FabricationSaveJobOptions options)
+        private static void RequireConfiguration(Document doc)
         {
             if (!doc.HasFabricationConfiguration)
                 throw new ArgumentException("The document has no fabrication configuration.");
+        }
+
+        public static ISet<ElementId> SaveAsFabricationJob(Document doc, ISet<ElementId> ids, string filename, FabricationSaveJobOptions options)
+        {
+            RequireConfiguration(doc);
             ISet<ElementId> saved = new HashSet<ElementId>(ids.Where(doc.FabricationPartIds.Contains));
             File.WriteAllLines(filename, new[] { JobFileHeader }.Concat(saved.Select(id => id.ToString())));
             return saved;
@@ -130,8 +135,7 @@ namespace Autodesk.Revit.DB
         /// <summary>Adds a new fabrication part for each id line of a stand-in job file.</summary>
         public static ISet<ElementId> LoadFromFabricationJob(Document doc, string filename)
         {
-            if (!doc.HasFabricationConfiguration)
-                throw new ArgumentException("The document has no fabrication configuration.");
+            RequireConfiguration(doc);
             ISet<ElementId> added = new HashSet<ElementId>();
             int nextId = doc.FabricationPartIds.Select(id => id.IntegerValue).DefaultIfEmpty(0).Max() + 1;
             foreach (string line in File.ReadLines(filename).Where(text => text.Trim().Length > 0 && !text.StartsWith("#")))

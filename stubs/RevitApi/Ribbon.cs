@@ -26,7 +26,7 @@ namespace Autodesk.Revit.UI
     public abstract class ButtonData : RibbonItemData
     {
         // Images are kept untyped, so that the ribbon types load where WPF is missing (Mono).
-        private object m_image, m_largeImage;
+        internal object m_image, m_largeImage;
         protected ButtonData(string name, string text) : base(name, text) { }
         public ImageSource Image { get => (ImageSource)m_image; set => m_image = value; }
         public ImageSource LargeImage { get => (ImageSource)m_largeImage; set => m_largeImage = value; }
@@ -63,7 +63,7 @@ namespace Autodesk.Revit.UI
     public abstract class RibbonButton : RibbonItem
     {
         private object m_image, m_largeImage;
-        protected RibbonButton(ButtonData data) : base(data) { Image = data.Image; LargeImage = data.LargeImage; }
+        protected RibbonButton(ButtonData data) : base(data) { m_image = data.m_image; m_largeImage = data.m_largeImage; }
         public ImageSource Image { get => (ImageSource)m_image; set => m_image = value; }
         public ImageSource LargeImage { get => (ImageSource)m_largeImage; set => m_largeImage = value; }
     }
