@@ -298,9 +298,9 @@ namespace RevitFabricationExtension
 
         private bool HasSourceConfig(Document doc)
         {
-            // A missing document counts as having no source configuration, which disables the
-            // print buttons.
-            if(null == doc)
+            // A missing or closed document counts as having no source configuration, which
+            // disables the print buttons.
+            if(null == doc || !doc.IsValidObject)
             {
                 return false;
             }

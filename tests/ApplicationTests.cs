@@ -1,4 +1,8 @@
+using System.Collections.Generic;
+using System.Reflection;
+using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Events;
 using Xunit;
 
 namespace RevitFabricationExtension.Tests
@@ -34,6 +38,23 @@ namespace RevitFabricationExtension.Tests
         public void EveryRibbonButtonNamesACommandClass(string className)
         {
             Assert.IsAssignableFrom<IExternalCommand>(System.Activator.CreateInstance(Revit.AddIn.GetType(className, true)));
+        }
+
+        // The ribbon cannot be built here, so a print button is put in the list that CreateRibbon fills.
+        [Fact]
+        public void PrintButtonsTurnOffWhenTheSeenDocumentIsClosed()
+        {
+            UIControlledApplication host = new UIControlledApplication();
+            PushButton print = (PushButton)host.CreateRibbonPanel("Panel").AddItem(new PushButtonData("Print", "Print", "", "RevitFabricationExtension.ReportCmd"));
+            Application addIn = new Application();
+            ((List<PushButton>)typeof(Application).GetField("m_printButtons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(addIn)).Add(print);
+            Document doc = Revit.NewDocument("Model");
+
+            addIn.AppViewActivated(host, new ViewActivatedEventArgs(doc));
+            Assert.True(print.Enabled);
+            doc.Close(false);
+            addIn.AppIdling(host, new IdlingEventArgs());
+            Assert.False(print.Enabled);
         }
     }
 }

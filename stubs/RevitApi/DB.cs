@@ -80,6 +80,9 @@ namespace Autodesk.Revit.DB
         public bool HasFabricationConfiguration { get; set; } = true;
         public bool SourceConfigurationFound { get; set; } = true;
         public bool PrintersAtDefault { get; set; } = true;
+        // A closed document is no longer valid, though its callers may still hold it.
+        public bool IsValidObject { get; private set; } = true;
+        public bool Close(bool saveModified) { IsValidObject = false; return true; }
     }
 
     public class FabricationConfiguration : IDisposable
@@ -89,6 +92,8 @@ namespace Autodesk.Revit.DB
 
         public static FabricationConfiguration GetFabricationConfiguration(Document doc)
         {
+            if (!doc.IsValidObject)
+                throw new InvalidOperationException("The document is closed.");
             return doc.HasFabricationConfiguration ? new FabricationConfiguration(doc) : null;
         }
 
