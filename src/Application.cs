@@ -12,7 +12,7 @@ using RevitFabricationExtension.Properties;
 namespace RevitFabricationExtension
 {
     /// <summary>
-    /// Manual transaction and regeneration modes; the shown code changes nothing in the model.
+    /// Manual transaction and regeneration modes; the application changes nothing in the model.
     /// </summary>
     [Transaction(TransactionMode.Manual)]
     [Regeneration(RegenerationOption.Manual)]
